@@ -32,8 +32,10 @@ namespace UPConfig.Tests
 				Directory.Delete( UserDir, true );
 		}
 
+		protected int Answered;
+
 		// Answers each dialog that opens with the next of these buttons, any later one with Cancel
-		protected static Timer Answer( params string[] buttons )
+		protected Timer Answer( params string[] buttons )
 		{
 			Queue<string> answers = new Queue<string>( buttons );
 			Timer timer = new Timer();
@@ -41,7 +43,11 @@ namespace UPConfig.Tests
 			{
 				Form form = Application.OpenForms[Application.OpenForms.Count-1];
 				if( !( form is FormConfig ) && form.DialogResult == DialogResult.None )
-					Click( form, answers.Count>0 ? answers.Dequeue() : "Cancel" );
+				{
+					Answered++;
+					if( !Click( form, answers.Count>0 ? answers.Dequeue() : "Cancel" ) )
+						form.Close();
+				}
 			};
 			timer.Start();
 			return timer;
