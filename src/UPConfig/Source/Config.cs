@@ -32,7 +32,6 @@ namespace UPConfig
 		{
 			get
 			{
-				Version ver = new Version("4.7.2.1");
 				string strDir = UpStuff.GetLocalApplicationDataFolder();
 				if (!Directory.Exists(strDir))
 					Directory.CreateDirectory(strDir);
@@ -128,8 +127,7 @@ namespace UPConfig
 
 		public object Clone()
 		{
-			MemoryStream ms = UpSerial.ToBinaryStream(this) as MemoryStream;
-			return UpSerial.FromBinaryStream(ms);
+			return UpSerial.FromBinaryStream(UpSerial.ToBinaryStream(this));
 		}
 
 		public bool Equals( Config cfg )
@@ -159,17 +157,15 @@ namespace UPConfig
 
 		public static ConfigList Load( Type type, bool standard )
 		{
-			string suff = "";
-
 			string fn  = type.Name.Replace( "Config", "" );
 			ConfigList cfgs = new ConfigList();
 			FileInfo fi;
 
 			FileStream fs = null;
 			if( standard )
-				fi = new FileInfo(Path.Combine( Application.StartupPath, fn + suff + ".cfg" ));
+				fi = new FileInfo(Path.Combine( Application.StartupPath, fn + ".cfg" ));
 			else
-				fi = new FileInfo(Path.Combine( Config.SaveDir, fn + suff + ".cfg" ));
+				fi = new FileInfo(Path.Combine( Config.SaveDir, fn + ".cfg" ));
 
 			if( fi.Exists && fi.Length!=0 )
 			{
@@ -194,10 +190,8 @@ namespace UPConfig
 
 		public static void Save( Type type, ConfigList cl )
 		{
-			string suff = "";
-
 			// Create XML document
-			string fn =Path.Combine( Config.SaveDir, type.Name.Replace( "Config", "" ) + suff + ".cfg" );
+			string fn =Path.Combine( Config.SaveDir, type.Name.Replace( "Config", "" ) + ".cfg" );
             
 			//File stream
 			FileStream fs = new FileStream(fn, FileMode.OpenOrCreate, FileAccess.ReadWrite);
