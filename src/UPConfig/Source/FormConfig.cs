@@ -189,8 +189,6 @@ namespace UPConfig
 		{
 			get 
 			{
-				if (_curConfig == null)
-					return null;
 				return _curConfig;
 			}
 			set 
@@ -350,7 +348,7 @@ namespace UPConfig
 
 				ListViewItem li2 = lvFiles.Items.Add( name );
 				OnTagFromDialog( li );
-				li2.Tag = ((li.Tag as Config).Clone() as Config);
+				li2.Tag = (li.Tag as Config).Clone();
 				(li2.Tag as Config).Name = name;
 				lvFiles.LabelEdit = true;
 				li2.BeginEdit();
